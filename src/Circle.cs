@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using UI;
+using static UI;
 using UnityEngine;
 
 /// <summary>

@@ -1231,7 +1231,7 @@ public class UI : UIControl, UIInterface
 	public override bool OnDragHandler(UIControl reciever, string path, Vector2 pointerPosition)
 	{
 		UpdateFocusedObject();
-		if(null != Main.scene.TraceScene(pointerPosition, extendedCollision))
+		if(null != Main.scene && null != Main.scene.TraceScene(pointerPosition, extendedCollision))
 			someSceneObjectsFocusedOnDrag = true;
 		return true;
 	}
@@ -1404,6 +1404,8 @@ public class UI : UIControl, UIInterface
 	
 	public void UpdateFocusedObject()
 	{
+		if(null == Main.scene)
+			return;
 		Vector3 vec3 = Camera.main.ScreenToWorldPoint(GetCursorPosition());
 		Vector2 inhThrwMirIstWorldHere = new Vector2(vec3.x, vec3.y);
 		SceneObject scnObject = Main.scene.TraceScene(inhThrwMirIstWorldHere, extendedCollision);

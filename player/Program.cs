@@ -1,0 +1,87 @@
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// The start: the game reads the user's pointer and keys as typed lines and prints what it shows
+/// after each of them.
+/// </summary>
+public static class Program
+{
+	static float Number(string text)
+	{
+		return float.Parse(text, CultureInfo.InvariantCulture);
+	}
+
+	public static int Main(string[] args)
+	{
+		bool mobile = Array.IndexOf(args, "--mobile") >= 0;
+		string folder = null;
+		foreach (string arg in args)
+		{
+			if (!arg.StartsWith("--"))
+				folder = arg;
+		}
+		if (null == folder)
+			folder = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config"), "unity3d"), "adventure");
+
+		Host.Start(folder, mobile);
+		Host.Frames(0.5f);
+		System.Console.WriteLine(Host.Describe());
+
+		string line;
+		while (!Player.QuitRequested && null != (line = System.Console.ReadLine()))
+		{
+			string[] words = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+				continue;
+			try
+			{
+				switch (words[0])
+				{
+				case "tap":
+					if (!Host.Tap(line.Substring(line.IndexOf("tap") + 3).Trim()))
+						System.Console.WriteLine("nothing shown at that path");
+					break;
+				case "tapat":
+					Host.TapAt(new Vector2(Number(words[1]), Number(words[2])));
+					break;
+				case "right":
+					Host.TapAt(new Vector2(Number(words[1]), Number(words[2])), "Mouse1");
+					break;
+				case "move":
+					Host.Move(new Vector2(Number(words[1]), Number(words[2])));
+					break;
+				case "key":
+					Host.Key(words[1]);
+					break;
+				case "axis":
+					Input.SetAxis(words[1], Number(words[2]));
+					break;
+				case "wait":
+					Host.Frames(Number(words[1]));
+					break;
+				case "quit":
+					return 0;
+				default:
+					System.Console.WriteLine("lines: tap PATH | tapat X Y | right X Y | move X Y | key NAME | axis NAME VALUE | wait SECONDS | quit");
+					continue;
+				}
+			}
+			catch (IndexOutOfRangeException)
+			{
+				System.Console.WriteLine("missing a value");
+				continue;
+			}
+			catch (FormatException)
+			{
+				System.Console.WriteLine("not a number");
+				continue;
+			}
+			Host.Frames(0.1f);
+			System.Console.WriteLine(Host.Describe());
+		}
+		return 0;
+	}
+}
