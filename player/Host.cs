@@ -19,7 +19,7 @@ public static class Host
 	/// </summary>
 	public static Main Start(string persistentDataPath, bool mobile)
 	{
-		Application.dataPath = Path.GetDirectoryName(typeof(Host).Assembly.Location);
+		Application.dataPath = AppDomain.CurrentDomain.BaseDirectory;
 		Application.persistentDataPath = persistentDataPath;
 		GameObject main = new GameObject("main");
 		main.SetActive(false);

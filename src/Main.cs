@@ -234,8 +234,8 @@ public class Main : MonoBehaviour
 
         string id = achievementGame.idAchievement;
 
-        // Progress is sent to the games service only when signed in. Otherwise it goes to Create,
-        // whose body is empty, and only the local currentStep keeps it.
+        // Progress is sent to the games service only when signed in. Otherwise Create shows the
+        // name and percentage in the Info pop-up, and only the local currentStep keeps it.
         if (authorization)
         {
              SendAndroid(ref achievementGame);
@@ -278,6 +278,9 @@ public class Main : MonoBehaviour
 
     void Create(string text, float proc)
     {
+        Info info = ((UI)ui).GetControl<Info>("Info");
+        info.SetText(text + ": " + proc + "%");
+        info.Show(true, true);
     }
 
     
@@ -1018,9 +1021,8 @@ public class Main : MonoBehaviour
         {
             if (objectId == sceneState.sceneObjects[i])
             {
-                // This writes the animation into offset 1, the slot that StatesGetToggleObject
-                // reads as visibility, while a new record and StatesGetAnimation use offset 2.
-                sceneState.sceneObjects[i + 1] = animationId;                
+                // Offset 2 of the record holds the animation id, as in a new record.
+                sceneState.sceneObjects[i + 2] = animationId;
                 return 0;
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -23,6 +24,10 @@ public abstract class GameTest : IDisposable
 	protected void Start(bool mobile = false)
 	{
 		Player.Reset();
+		// A start of the player is a fresh process: Main's static interfaces start empty.
+		foreach (FieldInfo field in typeof(Main).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+			if (!field.IsLiteral)
+				field.SetValue(null, null);
 		Host.Start(folder, mobile);
 		Host.Frames(0.5f);
 	}
