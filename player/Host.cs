@@ -135,7 +135,14 @@ public static class Host
 	{
 		StringBuilder text = new StringBuilder();
 		text.Append("location: ").Append(Location()).Append('\n');
-		text.Append("labels: ").Append(string.Join(" | ", new List<string>(Player.Labels).FindAll((string s) => !string.IsNullOrEmpty(s)).ToArray())).Append('\n');
+		// A label drawn again at once is its outline.
+		List<string> labels = new List<string>();
+		foreach (string label in Player.Labels)
+		{
+			if (!string.IsNullOrEmpty(label) && (labels.Count == 0 || labels[labels.Count - 1] != label))
+				labels.Add(label);
+		}
+		text.Append("labels: ").Append(string.Join(" | ", labels.ToArray())).Append('\n');
 		text.Append("visible: ").Append(string.Join(", ", VisibleControls().ToArray()));
 		return text.ToString();
 	}

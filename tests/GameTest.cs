@@ -35,7 +35,7 @@ public abstract class GameTest : IDisposable
 	protected void Tap(string path)
 	{
 		Assert.True(Host.Tap(path), "nothing shown at " + path);
-		Host.Frames(0.5f);
+		Host.Frames(0.3f);
 	}
 
 	protected static UIControl Control(string path)
