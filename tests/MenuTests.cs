@@ -9,6 +9,13 @@ public class MenuTests : GameTest
 		return Main.instance.gameObject.GetComponents<AudioSource>()[0];
 	}
 
+	static Vector2 SliderEnd(string slider, bool left)
+	{
+		Bounds bounds = Control("SettingsMenu/" + slider).GetComponent<Renderer>().bounds;
+		Vector3 end = Camera.main.WorldToScreenPoint(left ? bounds.min : bounds.max);
+		return new Vector2(end.x + (left ? 1f : -1f), Camera.main.WorldToScreenPoint(bounds.center).y);
+	}
+
 	/// <summary>
 	/// Plays to the first location and quits it from the settings, which writes the auto slot.
 	/// </summary>
@@ -76,9 +83,17 @@ public class MenuTests : GameTest
 		Start();
 		Tap("ui/MainMenu/MAIN/Settings");
 		Assert.False(Shown("SettingsMenu/ContinueGame"));
-		Vector3 left = Camera.main.WorldToScreenPoint(Control("SettingsMenu/VolumeSlider").GetComponent<Renderer>().bounds.min);
-		Host.TapAt(new Vector2(left.x + 1f, (float)Host.ScreenPointOf("ui/SettingsMenu/VolumeSlider").Value.y));
+		Host.TapAt(SliderEnd("VolumeSlider", true));
 		Assert.True(Main.instance.SettingsGetVolume() < 0.05f);
+		Assert.True(GameObject.Find("audio").GetComponent<AudioSource>().volume < 0.05f);
+		Host.TapAt(SliderEnd("MusicVolumeSlider", true));
+		Assert.True(Music().volume < 0.05f);
+		Input.SetAxis("Mouse0", 1f);
+		Player.Frame(Host.FrameTime);
+		Host.Move(SliderEnd("MusicVolumeSlider", false));
+		Input.SetAxis("Mouse0", 0f);
+		Host.Frames(0.1f);
+		Assert.Equal(0.4f, Music().volume, 1);
 		Tap("ui/SettingsMenu/Language");
 		Assert.Equal(Main.Lang.RU, Main.instance.language);
 		Assert.True(Drawn("Субтитры"));

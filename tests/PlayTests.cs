@@ -20,6 +20,13 @@ public class PlayTests : GameTest
 		Host.Frames(0.3f);
 	}
 
+	static void TapOnTheGroundWalks()
+	{
+		Host.TapAt(new Vector2(640, 200));
+		Host.Frames(3f);
+		Assert.Equal(0f, Object("petka").transform.position.x, 1);
+	}
+
 	/// <summary>
 	/// Starts a new game and lets the first location's start scenario end.
 	/// </summary>
@@ -87,9 +94,7 @@ public class PlayTests : GameTest
 		Right("Location00/picture");
 		Tap("ui/Star/move");
 		Assert.Equal("Run", ((UI)Main.ui).cursorName);
-		Host.TapAt(new Vector2(640, 200));
-		Host.Frames(3f);
-		Assert.Equal(0f, Object("petka").transform.position.x, 1);
+		TapOnTheGroundWalks();
 	}
 
 	[Fact]
@@ -109,9 +114,7 @@ public class PlayTests : GameTest
 		Assert.NotNull(Main.instance.InventoryFind("iCOIN".GetHashCode()));
 		Assert.True(Main.instance.VariablesFind("BOX_OPEN".GetHashCode()));
 
-		Host.TapAt(new Vector2(640, 200));
-		Host.Frames(3f);
-		Assert.Equal(0f, Object("petka").transform.position.x, 1);
+		TapOnTheGroundWalks();
 	}
 
 	[Fact]
