@@ -71,7 +71,7 @@ public class Dialog : UIControl {
         for (int i = lines.Count - 1; i >= 0; i--) {
             if (v.y >= lines[i].top) {
                 if (i + 1 < lines.Count) {
-                    if (v.y < lines[i + 1].top) {
+                    if (v.y >= lines[i + 1].top) {
                         continue;
                     }
                 }
