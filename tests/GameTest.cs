@@ -64,7 +64,8 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>
-	/// A new game with the interface chosen at the start, played to its first location.
+	/// A new game with the interface chosen at the start, played until the first location's start
+	/// scenario is over.
 	/// </summary>
 	protected void NewGame(string interfaceButton = "Classic")
 	{
@@ -72,7 +73,7 @@ public abstract class GameTest : IDisposable
 		if (Shown("MainMenu/sureMenu"))
 			Tap("ui/MainMenu/sureMenu/Yes");
 		Tap("ui/MainMenu/controlMenu/" + interfaceButton);
-		Host.Frames(4f);
+		Host.Frames(6f);
 		Assert.Equal("Location00", Host.Location());
 	}
 

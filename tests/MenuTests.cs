@@ -23,7 +23,6 @@ public class MenuTests : GameTest
 	{
 		Start();
 		NewGame();
-		Host.Frames(3f);
 		Host.Key("Settings");
 		Tap("ui/SettingsMenu/QuitGame");
 	}

@@ -27,14 +27,10 @@ public class PlayTests : GameTest
 		Assert.Equal(0f, Object("petka").transform.position.x, 1);
 	}
 
-	/// <summary>
-	/// Starts a new game and lets the first location's start scenario end.
-	/// </summary>
 	void Play(string interfaceButton)
 	{
 		Start();
 		NewGame(interfaceButton);
-		Host.Frames(2f);
 	}
 
 	[Fact]

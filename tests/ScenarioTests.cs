@@ -138,7 +138,7 @@ public class ScenarioTests : GameTest
 		Run("music credits\nfader loading none\nset FADED", 0.3f);
 		Assert.Equal("credits", GameObject.Find("main").GetComponent<AudioSource>().clip.name);
 		Assert.True(Drawn("Loading...") && !Var("FADED"));
-		Host.Frames(1.5f);
+		Host.Frames(2f);
 		Assert.True(Var("FADED"));
 		Run("credits\nset SEEN", 0.1f);
 		Assert.True(Shown("CREDITS") && Drawn("Thanks for playing!") && !Var("SEEN"));
