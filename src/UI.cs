@@ -69,7 +69,6 @@ public class UI : UIControl, UIInterface
 	
 	public bool ShowCursor()
 	{
-		UpdateCursor();
 		return null != cursor;
 	}
 	
