@@ -137,6 +137,10 @@ public static class Host
 		text.Append("location: ").Append(Location()).Append('\n');
 		text.Append("labels: ").Append(string.Join(" | ", new List<string>(Player.Labels).FindAll((string s) => !string.IsNullOrEmpty(s)).ToArray())).Append('\n');
 		text.Append("visible: ").Append(string.Join(", ", VisibleControls().ToArray()));
+		UI ui = UnityEngine.Object.FindObjectOfType<UI>();
+		// The cursor, where the game draws one (not on mobile).
+		if (null != ui && !Main.isMobile && ui.ShowCursor())
+			text.Append("\ncursor: ").Append(Mathf.RoundToInt(ui.GetCursorPosition().x)).Append(' ').Append(Mathf.RoundToInt(ui.GetCursorPosition().y));
 		return text.ToString();
 	}
 }

@@ -26,6 +26,9 @@ public static class Program
 		if (null == folder)
 			folder = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config"), "unity3d"), "adventure");
 
+		// The system language, as the Unity player reads it from the user's locale.
+		string system = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+		Application.systemLanguage = "ru" == system ? SystemLanguage.Russian : "en" == system || "iv" == system ? SystemLanguage.English : SystemLanguage.Unknown;
 		Host.Start(folder, mobile);
 		Host.Frames(0.5f);
 		System.Console.WriteLine(Host.Describe());
