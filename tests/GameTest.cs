@@ -21,9 +21,10 @@ public abstract class GameTest : IDisposable
 	/// <summary>
 	/// Drops every object and starts again with the same save folder.
 	/// </summary>
-	protected void Start(bool mobile = false)
+	protected void Start(bool mobile = false, SystemLanguage language = SystemLanguage.English)
 	{
 		Player.Reset();
+		Application.systemLanguage = language;
 		// A start of the player is a fresh process: Main's static interfaces start empty.
 		foreach (FieldInfo field in typeof(Main).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 			if (!field.IsLiteral)
@@ -36,6 +37,21 @@ public abstract class GameTest : IDisposable
 	{
 		Assert.True(Host.Tap(path), "nothing shown at " + path);
 		Host.Frames(0.5f);
+	}
+
+	/// <summary>
+	/// The finger (the pointer, with Mouse0 as the touch) on a screen point, down or lifted, for a frame.
+	/// </summary>
+	protected static void Touch(Vector2 point, bool down)
+	{
+		Input.mousePosition = new Vector3(point.x, point.y, 0f);
+		Input.SetAxis("Mouse0", down ? 1f : 0f);
+		Player.Frame(Host.FrameTime);
+	}
+
+	protected static Vector2 At(string path)
+	{
+		return Host.ScreenPointOf(path).Value;
 	}
 
 	protected static UIControl Control(string path)
