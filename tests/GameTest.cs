@@ -93,6 +93,12 @@ public abstract class GameTest : IDisposable
 		Assert.Equal("Location00", Host.Location());
 	}
 
+	protected void Play(string interfaceButton, bool mobile = false)
+	{
+		Start(mobile);
+		NewGame(interfaceButton);
+	}
+
 	public void Dispose()
 	{
 		Player.Reset();

@@ -21,8 +21,7 @@ public class MenuTests : GameTest
 	/// </summary>
 	void SavedGame()
 	{
-		Start();
-		NewGame();
+		Play("Classic");
 		Host.Key("Settings");
 		Tap("ui/SettingsMenu/QuitGame");
 	}

@@ -4,21 +4,14 @@ using Xunit;
 
 public class MobileTests : GameTest
 {
-	void Play(string interfaceButton)
-	{
-		Start(true);
-		NewGame(interfaceButton);
-		Host.Frames(4f);
-	}
-
 	[Fact]
 	public void TheStartButtonAtTheTopRightOpensTheStarOrTheInventory()
 	{
-		Play("Classic");
+		Play("Classic", true);
 		Assert.True(At("ui/StartButton").x > 1200 && At("ui/StartButton").y > 640);
 		Tap("ui/StartButton");
 		Assert.True(Shown("Star"));
-		Play("Easy");
+		Play("Easy", true);
 		Tap("ui/StartButton");
 		Assert.True(Shown("Case"));
 		Assert.False(Shown("Star"));
@@ -44,7 +37,7 @@ public class MobileTests : GameTest
 	[Fact]
 	public void ADragNamesWhatIsUnderTheFingerAndDoesNotWalkWhereItPassedAnObject()
 	{
-		Play("Easy");
+		Play("Easy", true);
 		Vector3 petka = GameObject.Find("Location00/petka").transform.position;
 		Vector2 ground = new Vector2(640, 200);
 		Touch(ground, true);
@@ -62,7 +55,7 @@ public class MobileTests : GameTest
 	[Fact]
 	public void ThePointerOverAnObjectShowsNoHover()
 	{
-		Play("Classic");
+		Play("Classic", true);
 		Host.Move(At("Location00/picture"));
 		Host.Frames(0.5f);
 		Assert.False(Drawn("Picture"));
@@ -71,7 +64,7 @@ public class MobileTests : GameTest
 	[Fact]
 	public void TheMapShowsEveryLocationLit()
 	{
-		Play("Easy");
+		Play("Easy", true);
 		Tap("ui/StartButton");
 		Tap("ui/Case/Map");
 		Assert.True(Shown("Map1"));
@@ -80,6 +73,8 @@ public class MobileTests : GameTest
 			Assert.True(Shown("Map1/" + location));
 			Assert.Equal("ON".GetHashCode(), Control("Map1/" + location).GetCurrentAnimation());
 		}
+		Tap("ui/Map1/Close");
+		Assert.False(Shown("Map1"));
 	}
 
 	void Continue()
@@ -93,7 +88,7 @@ public class MobileTests : GameTest
 	[Fact]
 	public void ContinueAsksForARatingUntilItIsAnsweredNoThanks()
 	{
-		Play("Easy");
+		Play("Easy", true);
 		Tap("ui/StartButton");
 		Tap("ui/Case/Disketa");
 		Tap("ui/SettingsMenu/QuitGame");
@@ -119,7 +114,7 @@ public class MobileTests : GameTest
 	[Fact]
 	public void SavingWritesNoScreenshot()
 	{
-		Play("Classic");
+		Play("Classic", true);
 		Run("screenshot");
 		Tap("ui/StartButton");
 		Tap("ui/Star/case");

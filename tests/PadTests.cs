@@ -3,13 +3,6 @@ using Xunit;
 
 public class PadTests : GameTest
 {
-	void Play(string interfaceButton)
-	{
-		Start();
-		NewGame(interfaceButton);
-		Host.Frames(4f);
-	}
-
 	static void Hold(string axis, float value, float seconds)
 	{
 		Input.SetAxis(axis, value);

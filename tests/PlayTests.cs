@@ -27,12 +27,6 @@ public class PlayTests : GameTest
 		Assert.Equal(0f, Object("petka").transform.position.x, 1);
 	}
 
-	void Play(string interfaceButton)
-	{
-		Start();
-		NewGame(interfaceButton);
-	}
-
 	[Fact]
 	public void NewGameWritesAnEmptyAutoSlotAndContinueBringsBackWhatWasLeft()
 	{

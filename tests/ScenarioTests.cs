@@ -40,8 +40,7 @@ public class ScenarioTests : GameTest
 	[Fact]
 	public void ConsoleTypesAScriptRunsItAndClosesOrShowsError()
 	{
-		Start();
-		NewGame();
+		Play("Classic");
 		Host.Key("Case");
 		Tap("ui/Case/HideConsole");
 		Type("x", "Execute");
@@ -56,8 +55,7 @@ public class ScenarioTests : GameTest
 	[Fact]
 	public void HallActionsPlayToTheEndAndATapSkipsTheLine()
 	{
-		Start();
-		NewGame();
+		Play("Classic");
 		Star("key", "take");
 		// still walking to the key
 		Assert.True(Here("key"));
@@ -93,8 +91,7 @@ public class ScenarioTests : GameTest
 	[Fact]
 	public void AchievementsReportSignedInShowProgressSignedOutAndStopAtTheirSteps()
 	{
-		Start();
-		NewGame();
+		Play("Classic");
 		Run("achieve CatacombsRelique\nachieve CatacombsRelique\nachieve CatacombsRelique\nachieve CatacombsRelique\nachieve CatacombsRelique");
 		Assert.Equal(4.0, PlayGamesPlatform.Instance.GetProgress("YOUR_ACHIEVEMENT_ID_14"));
 		Assert.False(Shown("Info"));
@@ -109,8 +106,7 @@ public class ScenarioTests : GameTest
 	[Fact]
 	public void SpeechFollowsClipTextSubtitlesVolumeAndUnload()
 	{
-		Start();
-		NewGame();
+		Play("Classic");
 		Main.instance.SettingsSetVolume(0.4f);
 		AudioSource effects = GameObject.Find("audio").GetComponent<AudioSource>();
 		Run("sound door\nsay petka L00_START\nset CLIP", 0.1f);
@@ -133,8 +129,7 @@ public class ScenarioTests : GameTest
 	[Fact]
 	public void FaderCreditsIntroAndMusicCommands()
 	{
-		Start();
-		NewGame();
+		Play("Classic");
 		Run("music credits\nfader loading none\nset FADED", 0.3f);
 		Assert.Equal("credits", GameObject.Find("main").GetComponent<AudioSource>().clip.name);
 		Assert.True(Drawn("Loading...") && !Var("FADED"));
@@ -154,8 +149,7 @@ public class ScenarioTests : GameTest
 	[Fact]
 	public void LoadRefusesABadScriptKeepingTheRunningOneAndBranches()
 	{
-		Start();
-		NewGame();
+		Play("Classic");
 		Run("wait 1\nset A", 0.1f);
 		foreach (string bad in new string[] { "jump", "say petka", "walk petka x 0", "else", "end", "if var A", "if seen A\nend", "if not\nend", "cursor maybe" })
 			Assert.False(Main.scenario.Load(bad), bad);
@@ -172,8 +166,7 @@ public class ScenarioTests : GameTest
 	[Fact]
 	public void LocationHandsTheRestOfTheScriptOverAndKeepsOtherLocationsChanges()
 	{
-		Start();
-		NewGame();
+		Play("Classic");
 		Run("hide Location21 TRANSITION_00\nif not var Z\nwalk petka 7 -2.5\nlocation Location21\nif from Location00\nset FROM\nend\nelse\nset ELSE\nend\nif not visible TRANSITION_00\nset HIDDEN\nend", 5f);
 		Assert.Equal("Location21", Host.Location());
 		Assert.True(Var("FROM") && Var("HIDDEN") && !Var("ELSE"));
