@@ -29,6 +29,18 @@ public class MenuTests : GameTest
 	[Fact]
 	public void FirstStartShowsTheMainMenuWithContinueGrayedInTheLanguageOfTheFile()
 	{
+		string file = Path.Combine(Application.streamingAssetsPath, "language.txt");
+		File.WriteAllText(file, "RU\n");
+		try
+		{
+			Start();
+			Assert.Equal(Main.Lang.RU, Main.instance.language);
+			Assert.True(Drawn("Новая игра"));
+		}
+		finally
+		{
+			File.WriteAllText(file, "EN\n");
+		}
 		Start();
 		Assert.True(Shown("MainMenu"));
 		Assert.False(Shown("MainMenu/MAIN/continueGame"));
