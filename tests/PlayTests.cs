@@ -108,6 +108,33 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
+	public void EachOpenedCircleIconRunsItsOwnActionAlsoOverTheOpenCase()
+	{
+		Play("Easy");
+		Tap("Location00/picture");
+		Host.Frames(0.5f);
+		Tap("ui/Circle/item0/icon");
+		Assert.True(Drawn("A picture of a horse."));
+		Host.Frames(3f);
+
+		Run("take iKEY");
+		Host.Key("Case");
+		Tap("ui/Case/Item1");
+		Host.Frames(0.5f);
+		Tap("ui/Circle/item0/icon");
+		Assert.True(Drawn("An old iron key."));
+		Tap("ui/Info");
+		Tap("ui/Case/Item1");
+		Host.Frames(0.5f);
+		Tap("ui/Circle/item1/icon");
+		Assert.True(Drawn("Not on myself."));
+		Host.Frames(3f);
+		Tap("ui/Case/Item1");
+		Host.TapAt(new Vector2(640, 400));
+		Assert.False(Shown("Circle"));
+	}
+
+	[Fact]
 	public void InventoryShowsSixItemsScrollsByTwoWatchesAndGivesAnItem()
 	{
 		Play("Classic");
