@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Runs the scripts of the locations, their dialog lines and the console: one command a line,
-/// '#' starts a comment, "if COND" ... "else" ... "end" blocks (section 7 of the design).
+/// '#' starts a comment, "if COND" ... "else" ... "end" blocks; the commands call what Main and
+/// the ui offer.
 /// </summary>
 public class Scenario : MonoBehaviour, ScenarioInterface
 {
@@ -448,6 +449,10 @@ public class Scenario : MonoBehaviour, ScenarioInterface
             Main.ui.SkipCredits();
             break;
         case "intro":
+            // as Settings' Quit Game: the game is unloaded and stored before the menus show
+            Stop();
+            Main.instance.UnloadGame();
+            Main.instance.StatesSave(0);
             Main.ui.ShowIntroMenu();
             break;
         case "music":
@@ -481,7 +486,13 @@ public class Scenario : MonoBehaviour, ScenarioInterface
             Main.instance.InvalidateGame();
             break;
         case "unload":
+            // ended first, as before "location", so that the location's state can be stored; the
+            // rest then runs on its own
+            string rest = Rest();
+            Stop();
             Main.instance.UnloadLocation();
+            if (null != rest)
+                Load(rest);
             break;
         }
     }

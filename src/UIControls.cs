@@ -234,7 +234,7 @@ public class UIFader : UIControl
 }
 
 /// <summary>
-/// A full-screen animation that the scenarios play.
+/// A full-screen animation that the scenarios play; it hides once it has played to its end.
 /// </summary>
 public class UIAnim : UIControl
 {
@@ -247,6 +247,16 @@ public class UIAnim : UIControl
 	{
 		SkipAnimation();
 		currentAnimation = -1;
+	}
+
+	public override void SceneObjectUpdate()
+	{
+		base.SceneObjectUpdate();
+		if (Visible && -1 != currentAnimation && !ListenAnimation())
+		{
+			StopAnim();
+			Show(false, false);
+		}
 	}
 }
 

@@ -127,7 +127,7 @@ public class ScenarioTests : GameTest
 	}
 
 	[Fact]
-	public void FaderCreditsIntroAndMusicCommands()
+	public void FaderCreditsAndMusicCommands()
 	{
 		Play("Classic");
 		Run("music credits\nfader loading none\nset FADED", 0.3f);
@@ -142,8 +142,28 @@ public class ScenarioTests : GameTest
 		TapAnywhere();
 		Host.Frames(0.5f);
 		Assert.True(Var("SEEN") && !Shown("CREDITS"));
-		Run("intro");
-		Assert.True(Shown("IntroMenu"));
+	}
+
+	[Fact]
+	public void UianimEndsAndUnloadAndIntroStoreTheLocationTheyLeave()
+	{
+		Play("Classic");
+		Run("uianim BOOM\nset SEEN", 1.2f);
+		Assert.True(Var("SEEN") && !Shown("Anim"));
+		Host.Key("Case");
+		Assert.True(Shown("Case"));
+		Host.Key("Case");
+
+		Run("hide key\nunload\nintro", 0.5f);
+		Assert.True(null == Main.scene && Shown("IntroMenu"));
+		Host.Frames(5f);
+		Tap("ui/MainMenu/MAIN/ContinueGame");
+		Host.Frames(3f);
+		Assert.False(Here("key"));
+
+		Run("take iKEY\nintro", 5f);
+		NewGame();
+		Assert.True(Here("key") && !Held("iKEY"));
 	}
 
 	[Fact]
