@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
@@ -145,9 +146,23 @@ public static class Host
 		text.Append("labels: ").Append(string.Join(" | ", labels.ToArray())).Append('\n');
 		text.Append("visible: ").Append(string.Join(", ", VisibleControls().ToArray()));
 		UI ui = UnityEngine.Object.FindObjectOfType<UI>();
-		// The cursor, where the game draws one (not on mobile).
+		// The cursor, where the game draws one (not on mobile): its name and position.
 		if (null != ui && !Main.isMobile && ui.ShowCursor())
-			text.Append("\ncursor: ").Append(Mathf.RoundToInt(ui.GetCursorPosition().x)).Append(' ').Append(Mathf.RoundToInt(ui.GetCursorPosition().y));
+		{
+			UI.Cursor2 cursor = (UI.Cursor2)typeof(UI).GetField("cursor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ui);
+			text.Append("\ncursor: ").Append(cursor.name).Append(' ').Append(Mathf.RoundToInt(ui.GetCursorPosition().x)).Append(' ').Append(Mathf.RoundToInt(ui.GetCursorPosition().y));
+		}
+		// What plays now: each clip with its volume.
+		List<string> sounds = new List<string>();
+		foreach (GameObject root in Player.Roots)
+		{
+			foreach (AudioSource source in root.GetComponentsInChildren<AudioSource>())
+			{
+				if (source.isPlaying && source.gameObject.activeInHierarchy)
+					sounds.Add(source.clip.name + " " + source.volume.ToString(CultureInfo.InvariantCulture));
+			}
+		}
+		text.Append("\naudio: ").Append(string.Join(", ", sounds.ToArray()));
 		return text.ToString();
 	}
 }

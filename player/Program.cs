@@ -18,10 +18,17 @@ public static class Program
 	{
 		bool mobile = Array.IndexOf(args, "--mobile") >= 0;
 		string folder = null;
-		foreach (string arg in args)
+		for (int i = 0; i < args.Length; i++)
 		{
-			if (!arg.StartsWith("--"))
-				folder = arg;
+			// The displays of the machine the player stands for, each as the stand-in's one.
+			if ("--displays" == args[i] && i + 1 < args.Length)
+			{
+				Display.displays = new Display[int.Parse(args[++i])];
+				for (int d = 0; d < Display.displays.Length; d++)
+					Display.displays[d] = new Display(1920, 1080);
+			}
+			else if (!args[i].StartsWith("--"))
+				folder = args[i];
 		}
 		if (null == folder)
 			folder = Path.Combine(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config"), "unity3d"), "adventure");

@@ -16,7 +16,14 @@ namespace GooglePlayGames {
 		public ILocalUser localUser { get { return this; } }
 		public bool authenticated { get { return signedIn; } }
 		public void SignOut() { signedIn = false; }
-		public void ShowAchievementsUI() { Debug.Log("PlayGamesPlatform: achievements UI"); }
+
+		// The screen lists the progress held for each achievement id reported.
+		public void ShowAchievementsUI() {
+			List<string> lines = new List<string>();
+			foreach (KeyValuePair<string, double> p in progress)
+				lines.Add(p.Key + " " + p.Value);
+			Debug.Log("PlayGamesPlatform: achievements UI: " + (lines.Count == 0 ? "no achievement reported" : string.Join(", ", lines.ToArray())));
+		}
 
 		// Makes Instance the Social.Active platform.
 		public static PlayGamesPlatform Activate() {

@@ -124,6 +124,8 @@ public class ScenarioTests : GameTest
 		Assert.True(Var("TEXT"));
 		Run("sound door\nlocation Location21", 0.1f);
 		Assert.False(effects.isPlaying);
+		AudioSource location = GameObject.Find("main").GetComponents<AudioSource>()[1];
+		Assert.True("door" == location.clip.name && location.isPlaying);
 	}
 
 	[Fact]
