@@ -163,7 +163,8 @@ public class Circle : UIControl {
         numCircles = 0;
         SetNumChildren(list.Count);
         for (int i = 0; i < list.Count; i++) {
-            UIControl control = GetControl("item"+i, false);
+            // A left-out entry's control is filled again by the next one.
+            UIControl control = GetControl("item"+numCircles, false);
             UISpeedButton control2 = control.GetControl<UISpeedButton>("icon");
             if (circleSprites != null && circleSprites.Length > 0) {
                 control.gameObject.GetComponent<SpriteRenderer>().sprite = circleSprites[i % circleSprites.Length];

@@ -1570,6 +1570,8 @@ public class Main : MonoBehaviour
 
     public void NewGame()
     {
+        // A loaded location is unloaded first, so that it is not exported into the new state.
+        UnloadGame();
         // invalidate
         StatesInvalidate();
         // A new game overwrites the auto slot with an empty state and no screenshot before

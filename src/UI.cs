@@ -26,6 +26,7 @@ public class UI : UIControl, UIInterface
 	private Cursor2 cursor;
 	private bool showCursor = true;
 	private Vector2 joystickOffset = new Vector2();
+	private int joystickOffsetFrame = -1;
 	
 	private bool mouse0IsDown = false;
 	private bool mouse1IsDown = false;
@@ -69,6 +70,7 @@ public class UI : UIControl, UIInterface
 	
 	public bool ShowCursor()
 	{
+		UpdateCursor();
 		return null != cursor;
 	}
 	
@@ -120,8 +122,10 @@ public class UI : UIControl, UIInterface
 	
 	private void UpdateCursor()
 	{
-		if (!Main.isMobile)
+		// Update and OnGUI both run this, so the stick is read once a frame.
+		if (!Main.isMobile && joystickOffsetFrame != Time.frameCount)
 		{
+			joystickOffsetFrame = Time.frameCount;
 			float axisX = Input.GetAxis("Horizontal");
 			float axisY = Input.GetAxis("Vertical");
 			
