@@ -1247,6 +1247,8 @@ public class UI : UIControl, UIInterface
 	
 	public override bool OnTapHandler(UIControl reciever, string path, Vector2 pointerPosition)
 	{
+		if (this != reciever && StartButton() != reciever)
+			return true;
 		SceneObject scnObject = null;
 		if(null != Main.scene)
 			scnObject = Main.scene.TraceScene(pointerPosition, extendedCollision);

@@ -156,7 +156,10 @@ public class PlayTests : GameTest
 		Tap("ui/Case/Item5");
 		Assert.True(Shown("Info"));
 		Assert.True(Drawn("An old iron key."));
-		Tap("ui/Info");
+		// The tap that closes it does not act on the location under it.
+		Tap("Location00/picture");
+		Assert.False(Shown("Info"));
+		Assert.False(Drawn("A picture of a horse."));
 		Host.Key("Case");
 
 		Right("Location00/picture");
