@@ -1247,6 +1247,8 @@ public class UI : UIControl, UIInterface
 	
 	public override bool OnTapHandler(UIControl reciever, string path, Vector2 pointerPosition)
 	{
+		// Only a tap on the location (the ui itself) or the start button acts here, not one that
+		// a pop-up such as the Info or the fader lets through.
 		if (this != reciever && StartButton() != reciever)
 			return true;
 		SceneObject scnObject = null;
