@@ -111,8 +111,8 @@ public class Main : MonoBehaviour
     public void CreateAchievements()
     {
         // Every call appends entries to state.achievements and never checks for duplicates;
-        // NewGame calls this once on a fresh state. These names are also hashed for string lookups
-        // and for UnlockAchievement.
+        // NewGame calls this once on a fresh state, StatesLoad on a state without any. These
+        // names are also hashed for string lookups and for UnlockAchievement.
         AddAchievement("CatacombsGo", "YOUR_ACHIEVEMENT_ID_01", 1);
         AddAchievement("BoomMaker", "YOUR_ACHIEVEMENT_ID_02", 1);
         AddAchievement("GeniousConduct", "YOUR_ACHIEVEMENT_ID_03", 1);
@@ -1258,6 +1258,9 @@ public class Main : MonoBehaviour
         }
 
         StatesValidate();
+        // The auto slot that NewGame writes holds no achievements yet.
+        if (IsEmptyAchievements())
+            CreateAchievements();
     }
 
     //

@@ -92,6 +92,11 @@ public class ScenarioTests : GameTest
 	public void AchievementsReportSignedInShowProgressSignedOutAndStopAtTheirSteps()
 	{
 		Play("Classic");
+		// The auto slot that the new game wrote loads with the achievements too.
+		Host.Key("Settings");
+		Tap("ui/SettingsMenu/LoadGame");
+		Tap("ui/SaveLoadMenu/Slot0");
+		Host.Frames(6f);
 		Run("achieve CatacombsRelique\nachieve CatacombsRelique\nachieve CatacombsRelique\nachieve CatacombsRelique\nachieve CatacombsRelique");
 		Assert.Equal(4.0, PlayGamesPlatform.Instance.GetProgress("YOUR_ACHIEVEMENT_ID_14"));
 		Assert.False(Shown("Info"));
