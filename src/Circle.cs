@@ -167,7 +167,7 @@ public class Circle : UIControl {
             UIControl control = GetControl("item"+numCircles, false);
             UISpeedButton control2 = control.GetControl<UISpeedButton>("icon");
             if (circleSprites != null && circleSprites.Length > 0) {
-                control.gameObject.GetComponent<SpriteRenderer>().sprite = circleSprites[i % circleSprites.Length];
+                control.gameObject.GetComponent<SpriteRenderer>().sprite = circleSprites[numCircles % circleSprites.Length];
             }
             Cursor2 cursor = null;
             switch (list[i]) {
