@@ -45,7 +45,7 @@ public class Circle : UIControl {
     public override void Attenuate(float attenuation) {
         float num = 0f;
         if (numCircles > 0) {
-            num = 360f / (float)numCircles;
+            num = 360f / numCircles;
         }
         num = Utils.Min(num, maxAngle);
         for (int i = 0; i < numCircles; i++) {
@@ -56,7 +56,7 @@ public class Circle : UIControl {
             num2 %= numCircles;
             // Each icon fades in during its own slice of the overall attenuation; e.g. with 4
             // icons, the icon ranked 2 starts when attenuation reaches 0.5.
-            float num3 = attenuation * (float)numCircles - num2;
+            float num3 = attenuation * numCircles - num2;
             num3 = Utils.Saturate(num3);
             num3 = Utils.Lerp(num3, attenuation, .625f);
             num3 = Utils.ShakeTwice(num3, Utils.ConstRandomFloat(.4f, i + showCount * numCircles));
@@ -66,7 +66,7 @@ public class Circle : UIControl {
             control.transform.localScale = new Vector3(num4, num4, num4);
             // Icons are spaced clockwise by 360/n degrees but never more than maxAngle apart; e.g.
             // 3 icons give 45 degrees, not 120.
-            float num5 = startAngle + (float)i * -num;
+            float num5 = startAngle + i * -num;
             float num6 = endRadius * num3;
             Vector3 vector = new Vector3(0f, num6, 0f);
             vector = Quaternion.AngleAxis(num5, new Vector3(0f, 0f, 1f)) * vector;

@@ -160,13 +160,13 @@ public class Map : UIControl
 	
 	public override bool OnMouseEnterHandler(UIControl reciever, string path, UnityEngine.Vector2 pointerPosition)
 	{
-		Main.ui.SetFocusedObject(((UnityEngine.Object)reciever).name, null);
+		Main.ui.SetFocusedObject(reciever.name, null);
 		return true;
 	}
 	
 	public override bool OnTapBeginHandler(UIControl reciever, string path, UnityEngine.Vector2 pointerPosition)
 	{
-		Main.ui.SetFocusedObject(((UnityEngine.Object)reciever).name, null);
+		Main.ui.SetFocusedObject(reciever.name, null);
 		return true;
 	}
 	

@@ -15,7 +15,7 @@ public class PadMenu : UIControl
 	
 	public override bool OnTapHandler(UIControl reciever, string path, UnityEngine.Vector2 pointerPosition)
 	{
-		switch (((UnityEngine.Object)reciever).name) 
+		switch (reciever.name) 
 		{
 			case "Back": {
 				// Settings is shown before this menu hides, so at no point are both menus hidden.

@@ -11,7 +11,7 @@ public class RateUs : UIControl
 	
 	public override bool OnTapHandler(UIControl reciever, string path, UnityEngine.Vector2 pointerPosition)
 	{
-		switch (((UnityEngine.Object)reciever).name) 
+		switch (reciever.name) 
 		{
 			case "NoThanks": {
 				UnityEngine.PlayerPrefs.SetInt("Rate", 1);

@@ -122,13 +122,13 @@ public class SettingsMenu : UIControl
 		// Dragging a slider applies its value at once, not only on release.
 		if ("VolumeSlider" == path) 
 		{
-			float value = ((UnityEngine.Component)reciever).GetComponent<UISlider>().GetValue();
+			float value = reciever.GetComponent<UISlider>().GetValue();
 			Main.instance.SettingsSetVolume(value);
 			return true;
 		}
 		if ("MusicVolumeSlider" == path) 
 		{
-			float value = ((UnityEngine.Component)reciever).GetComponent<UISlider>().GetValue();
+			float value = reciever.GetComponent<UISlider>().GetValue();
 			Main.instance.SettingsSetMusicVolume(value);
 			return true;
 		}
@@ -265,13 +265,13 @@ public class SettingsMenu : UIControl
 			
 			case "VolumeSlider": {
 				
-				float value = ((UnityEngine.Component)reciever).GetComponent<UISlider>().GetValue();
+				float value = reciever.GetComponent<UISlider>().GetValue();
 				Main.instance.SettingsSetVolume(value);
 				return true;
 				}
 				
 			case "MusicVolumeSlider": {
-				float value = ((UnityEngine.Component)reciever).GetComponent<UISlider>().GetValue();
+				float value = reciever.GetComponent<UISlider>().GetValue();
 				Main.instance.SettingsSetMusicVolume(value);
 				return true;
 				}

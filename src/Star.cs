@@ -36,7 +36,7 @@ public class Star : UIControl
 		}
 		if (HaveChild(reciever)) 
 		{	
-			PlayAnimation(((UnityEngine.Object)reciever).name.GetHashCode());
+			PlayAnimation(reciever.name.GetHashCode());
 		}
 		return true;
 	}
@@ -63,7 +63,7 @@ public class Star : UIControl
 			}
 			if (HaveChild(reciever)) 
 			{	
-				PlayAnimation(((UnityEngine.Object)reciever).name.GetHashCode());
+				PlayAnimation(reciever.name.GetHashCode());
 			}
 			return true;
 		}
@@ -87,7 +87,7 @@ public class Star : UIControl
 	{		
 		if (HaveChild(reciever)) 
 		{
-			switch (((UnityEngine.Object)reciever).name) 
+			switch (reciever.name) 
 			{
 				case "case": {
 					Main.ui.UseStar(Action.toVich);

@@ -11,7 +11,7 @@ public class SureMenu : UIControl
 	
 	public override bool OnTapHandler(UIControl reciever, string path, UnityEngine.Vector2 pointerPosition)
 	{
-		switch (((UnityEngine.Object)reciever).name) 
+		switch (reciever.name) 
 		{
 			case "No": {
 				// "No" hides without attenuation, so the MAIN menu comes back straight away.

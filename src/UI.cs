@@ -223,7 +223,7 @@ public class UI : UIControl, UIInterface
 	{
 		// An axis counts as pressed whenever it is nonzero. ListenToKey returns true only on the
 		// frame the state turns pressed. Releases update the stored state but return false.
-		bool b = (float)0 != Input.GetAxis(label);
+		bool b = 0f != Input.GetAxis(label);
 		if (value != b)
 		{
 			return value = b;
