@@ -46,15 +46,13 @@ public class Dialog : UIControl {
     public void BeginAddingLines() {
         // Layout is recomputed on the next OnGUI because measuring text needs GUI.skin, which is
         // only usable there.
-        lines = null;
         lines = new List<Line>();
         formatLines = true;
         selectedLine = -1;
     }
 
     public void AddLine(int textId) {
-        Line line;
-        line = default(Line);
+        Line line = default(Line);
         line.text = "— " + Main.strings.GetString(textId);
         lines.Add(line);
     }
@@ -97,12 +95,12 @@ public class Dialog : UIControl {
 
     private GUIStyle SelectStyle() {
         // The shared Label style is changed in place, so every OnGUI call re-applies its settings.
-        GUIStyle gUIStyle = GUI.skin.GetStyle("Label");
-        gUIStyle.alignment = TextAnchor.MiddleLeft;
-        gUIStyle.font = Main.ui.GetFont();
-        gUIStyle.fontSize = Main.ui.FindFontSize(20f);
-        gUIStyle.wordWrap = true;
-        return gUIStyle;
+        GUIStyle style = GUI.skin.GetStyle("Label");
+        style.alignment = TextAnchor.MiddleLeft;
+        style.font = Main.ui.GetFont();
+        style.fontSize = Main.ui.FindFontSize(fontSize);
+        style.wordWrap = true;
+        return style;
     }
 
     public override void Show(bool show, bool attenuate = true) {
@@ -113,12 +111,12 @@ public class Dialog : UIControl {
 
     public void OnGUI() {
         if (null == lines || lines.Count <= 0) {
-            GUIStyle gUIStyle = GUI.skin.GetStyle("Label");
-            gUIStyle.alignment = TextAnchor.UpperLeft;
-            gUIStyle.fontSize = Main.ui.FindFontSize(20f);
-            gUIStyle.wordWrap = false;
-            gUIStyle.normal.textColor = Color.yellow;
-            gUIStyle.font = Main.ui.GetFont();
+            GUIStyle style = GUI.skin.GetStyle("Label");
+            style.alignment = TextAnchor.UpperLeft;
+            style.fontSize = Main.ui.FindFontSize(fontSize);
+            style.wordWrap = false;
+            style.normal.textColor = Color.yellow;
+            style.font = Main.ui.GetFont();
             Rect position = new Rect(0f, 0f, 999f, 999f);
             GUI.Label(position, "Warning: no lines assigned to dialog");
             return;
@@ -128,51 +126,51 @@ public class Dialog : UIControl {
             GUIStyle style = SelectStyle();
             lineHeight = style.CalcHeight(new GUIContent(string.Empty), 0f);
             // Margins are one line height; lines are spaced by 0.2 line height.
-            lineLeft = lineHeight * 1f;
+            lineLeft = lineHeight * leftOffsetInLines;
             lineWidth = Screen.width - lineLeft * 2f;
-            float num = Screen.height - lineHeight * 1f;
+            float top = Screen.height - lineHeight * bottomOffsetInLines;
             // Laid out from the last line upward, so the last choice sits just above the bottom
             // margin.
-            for (int num2 = lines.Count - 1; num2 >= 0; num2--) {
-                Line value = lines[num2];
-                value.width = style.CalcSize(new GUIContent(lines[num2].text)).x;
-                value.height = style.CalcHeight(new GUIContent(lines[num2].text), lineWidth);
-                num -= value.height + lineHeight * 0.2f;
-                value.top = num;
-                lines[num2] = value;
+            for (int i = lines.Count - 1; i >= 0; i--) {
+                Line value = lines[i];
+                value.width = style.CalcSize(new GUIContent(lines[i].text)).x;
+                value.height = style.CalcHeight(new GUIContent(lines[i].text), lineWidth);
+                top -= value.height + lineHeight * addLineOffsetInLines;
+                value.top = top;
+                lines[i] = value;
             }
         }
         Color color = Color.white;
         color.a = attenuation;
         GUI.color = color;
-        for (int num3 = lines.Count - 1; num3 >= 0; num3--) {
+        for (int i = lines.Count - 1; i >= 0; i--) {
             // Background is three pieces: square end caps cut from the sprite's ends and a
             // stretched middle, so caps are not distorted.
-            Rect position2 = new Rect(lineLeft, lines[num3].top - lines[num3].height, lines[num3].width, lines[num3].height + lines[num3].height * 2f);
-            position2.x -= position2.height / 2f;
-            position2.width += position2.height;
+            Rect background = new Rect(lineLeft, lines[i].top - lines[i].height, lines[i].width, lines[i].height + lines[i].height * 2f);
+            background.x -= background.height / 2f;
+            background.width += background.height;
             // At least two caps wide, so the middle width is never negative.
-            position2.width = Mathf.Max(position2.width, position2.height * 2f);
-            Rect position3 = new Rect(position2.x, position2.y, position2.height, position2.height);
-            Rect position4 = new Rect(position2.x + position2.width - position2.height, position2.y, position2.height, position2.height);
-            Rect position5 = new Rect(position2.x + position2.height, position2.y, position2.width - position2.height * 2f, position2.height);
+            background.width = Mathf.Max(background.width, background.height * 2f);
+            Rect leftCap = new Rect(background.x, background.y, background.height, background.height);
+            Rect rightCap = new Rect(background.x + background.width - background.height, background.y, background.height, background.height);
+            Rect middle = new Rect(background.x + background.height, background.y, background.width - background.height * 2f, background.height);
             Rect spriteUV = Utils.GetSpriteUV(sprite);
-            Rect texCoords = new Rect(spriteUV.x, spriteUV.y, spriteUV.height, spriteUV.height);
-            Rect texCoords2 = new Rect(spriteUV.x + spriteUV.width - spriteUV.height, spriteUV.y, spriteUV.height, spriteUV.height);
-            Rect texCoords3 = new Rect(spriteUV.x + spriteUV.height, spriteUV.y, spriteUV.width - spriteUV.height * 2f, spriteUV.height);
-            GUI.DrawTextureWithTexCoords(position3, sprite.texture, texCoords);
-            GUI.DrawTextureWithTexCoords(position4, sprite.texture, texCoords2);
-            GUI.DrawTextureWithTexCoords(position5, sprite.texture, texCoords3);
+            Rect leftCapCoords = new Rect(spriteUV.x, spriteUV.y, spriteUV.height, spriteUV.height);
+            Rect rightCapCoords = new Rect(spriteUV.x + spriteUV.width - spriteUV.height, spriteUV.y, spriteUV.height, spriteUV.height);
+            Rect middleCoords = new Rect(spriteUV.x + spriteUV.height, spriteUV.y, spriteUV.width - spriteUV.height * 2f, spriteUV.height);
+            GUI.DrawTextureWithTexCoords(leftCap, sprite.texture, leftCapCoords);
+            GUI.DrawTextureWithTexCoords(rightCap, sprite.texture, rightCapCoords);
+            GUI.DrawTextureWithTexCoords(middle, sprite.texture, middleCoords);
         }
-        for (int num4 = lines.Count - 1; num4 >= 0; num4--) {
-            GUIStyle s = SelectStyle();
+        for (int i = lines.Count - 1; i >= 0; i--) {
+            GUIStyle style = SelectStyle();
             color = textColor;
-            if (selectedLine == num4) {
+            if (selectedLine == i) {
                 color = textColorUnderCursor;
             }
-            s.normal.textColor = color;
-            Rect position6 = new Rect(lineLeft, lines[num4].top, lineWidth, lines[num4].height);
-            GUI.Label(position6, lines[num4].text);
+            style.normal.textColor = color;
+            Rect position = new Rect(lineLeft, lines[i].top, lineWidth, lines[i].height);
+            GUI.Label(position, lines[i].text);
         }
         GUI.color = Color.white;
     }

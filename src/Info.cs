@@ -24,44 +24,44 @@ public class Info : UIControl {
     }
 
     public void OnGUI() {
-        GUIStyle gUIStyle = GUI.skin.GetStyle("Label");
-        gUIStyle.alignment = TextAnchor.MiddleLeft;
-        gUIStyle.font = Main.ui.GetFont();
-        gUIStyle.fontSize = Main.ui.FindFontSize(24f);
-        gUIStyle.wordWrap = true;
+        GUIStyle style = GUI.skin.GetStyle("Label");
+        style.alignment = TextAnchor.MiddleLeft;
+        style.font = Main.ui.GetFont();
+        style.fontSize = Main.ui.FindFontSize(fontSize);
+        style.wordWrap = true;
         // The empty-string height is one line; the margin is two lines on each side.
-        float num = gUIStyle.CalcHeight(new GUIContent(string.Empty), 0f);
-        float num2 = num * 2f;
-        float num3 = Screen.width - num2 * 2f;
-        float num4 = gUIStyle.CalcHeight(new GUIContent(text), num3);
+        float lineHeight = style.CalcHeight(new GUIContent(string.Empty), 0f);
+        float left = lineHeight * leftOffsetInLines;
+        float width = Screen.width - left * 2f;
+        float height = style.CalcHeight(new GUIContent(text), width);
         // Text block is centred at three quarters of the screen height.
-        float num5 = Screen.height * 0.75f - num4 * 0.5f;
+        float top = Screen.height * 0.75f - height * 0.5f;
         Color color = Color.white;
         color.a = attenuation;
         GUI.color = color;
         // Background extends 1.5 text heights to the sides and one above and below.
-        Rect position = new Rect(num2 - num4 * 1.5f, num5 - num4 * 1f, num3 + num4 * 1.5f * 2f, num4 + num4 * 2f);
-        position.width = Utils.Max(position.width, position.height * 2f);
-        Rect position2 = new Rect(position.x, position.y, position.height, position.height);
-        Rect position3 = new Rect(position.x + position.width - position.height, position.y, position.height, position.height);
-        Rect position4 = new Rect(position.x + position.height, position.y, position.width - position.height * 2f, position.height);
+        Rect background = new Rect(left - height * 1.5f, top - height * 1f, width + height * 1.5f * 2f, height + height * 2f);
+        background.width = Utils.Max(background.width, background.height * 2f);
+        Rect leftCap = new Rect(background.x, background.y, background.height, background.height);
+        Rect rightCap = new Rect(background.x + background.width - background.height, background.y, background.height, background.height);
+        Rect middle = new Rect(background.x + background.height, background.y, background.width - background.height * 2f, background.height);
         Rect spriteUV = Utils.GetSpriteUV(sprite);
-        Rect texCoords = new Rect(spriteUV.x, spriteUV.y, spriteUV.height, spriteUV.height);
-        Rect texCoords2 = new Rect(spriteUV.x + spriteUV.width - spriteUV.height, spriteUV.y, spriteUV.height, spriteUV.height);
-        Rect texCoords3 = new Rect(spriteUV.x + spriteUV.height, spriteUV.y, spriteUV.width - spriteUV.height * 2f, spriteUV.height);
-        GUI.DrawTextureWithTexCoords(position2, sprite.texture, texCoords);
-        GUI.DrawTextureWithTexCoords(position3, sprite.texture, texCoords2);
-        GUI.DrawTextureWithTexCoords(position4, sprite.texture, texCoords3);
+        Rect leftCapCoords = new Rect(spriteUV.x, spriteUV.y, spriteUV.height, spriteUV.height);
+        Rect rightCapCoords = new Rect(spriteUV.x + spriteUV.width - spriteUV.height, spriteUV.y, spriteUV.height, spriteUV.height);
+        Rect middleCoords = new Rect(spriteUV.x + spriteUV.height, spriteUV.y, spriteUV.width - spriteUV.height * 2f, spriteUV.height);
+        GUI.DrawTextureWithTexCoords(leftCap, sprite.texture, leftCapCoords);
+        GUI.DrawTextureWithTexCoords(rightCap, sprite.texture, rightCapCoords);
+        GUI.DrawTextureWithTexCoords(middle, sprite.texture, middleCoords);
         color = textColor;
-        Rect position5 = new Rect(num2, num5, num3, num4);
+        Rect textRect = new Rect(left, top, width, height);
         // Four one-pixel offset copies in translucent black form an outline behind the text.
-        gUIStyle.normal.textColor = new Color(0f, 0f, 0f, 0.5f);
-        GUI.Label(new Rect(position5.x - 1f, position5.y, position5.width, position5.height), text);
-        GUI.Label(new Rect(position5.x + 1f, position5.y, position5.width, position5.height), text);
-        GUI.Label(new Rect(position5.x, position5.y - 1f, position5.width, position5.height), text);
-        GUI.Label(new Rect(position5.x, position5.y + 1f, position5.width, position5.height), text);
-        gUIStyle.normal.textColor = color;
-        GUI.Label(position5, text);
+        style.normal.textColor = new Color(0f, 0f, 0f, 0.5f);
+        GUI.Label(new Rect(textRect.x - 1f, textRect.y, textRect.width, textRect.height), text);
+        GUI.Label(new Rect(textRect.x + 1f, textRect.y, textRect.width, textRect.height), text);
+        GUI.Label(new Rect(textRect.x, textRect.y - 1f, textRect.width, textRect.height), text);
+        GUI.Label(new Rect(textRect.x, textRect.y + 1f, textRect.width, textRect.height), text);
+        style.normal.textColor = color;
+        GUI.Label(textRect, text);
         GUI.color = Color.white;
     }
 }

@@ -16,7 +16,7 @@ public class IntroMenu : UIControl {
 
     public override void SceneObjectUpdate() {
         base.SceneObjectUpdate();
-        if (Visible && Main.instance.TimeSinceAppStart() - introStartTime >= 4f) {
+        if (Visible && Main.instance.TimeSinceAppStart() - introStartTime >= showTime) {
             Main.ui.ShowMainMenu();
             Show(false, true);
         }
