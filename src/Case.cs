@@ -36,24 +36,24 @@ public class Case : UIControl {
         }
         // Number of two-item scroll steps needed to reach the end, rounded up. Example: 9 items
         // gives (9-6)/2 = 1, and 1*2+6 < 9 bumps it to 2.
-        int num = (list.Count-numItems) / 2;
-        if (num * 2 + numItems < list.Count) {
-            num++;
+        int maxScrollOffset = (list.Count-numItems) / 2;
+        if (maxScrollOffset * 2 + numItems < list.Count) {
+            maxScrollOffset++;
         }
         // Clamp to the maximum first, then to zero, so a list shorter than six items (negative
         // maximum) ends at offset 0.
-        scrollOffset = Mathf.Min(scrollOffset, num);
+        scrollOffset = Mathf.Min(scrollOffset, maxScrollOffset);
         scrollOffset = Mathf.Max(scrollOffset, 0);
         // Each scroll step shifts the first visible slot by two items.
-        int num2 = scrollOffset << 1;
+        int firstItem = scrollOffset * 2;
         for (int i = 0; i < numItems; i++) {
             UISpeedButton control = GetControl<UISpeedButton>("Item"+(i+1));
             // Slots past the end of the list are hidden rather than left showing stale items.
-            if (i + num2 >= list.Count) {
+            if (i + firstItem >= list.Count) {
                 control.Show(false, false);
             } else {
-                control.AssignSprites(GetItemSprites(), list[i + num2], 1, false);
-                control.label = list[i + num2];
+                control.AssignSprites(GetItemSprites(), list[i + firstItem], 1, false);
+                control.label = list[i + firstItem];
                 control.Show(true, false);
             }
         }
@@ -71,12 +71,12 @@ public class Case : UIControl {
         base.Show(show, attenuate);
         if (Visible) {
             UpdateItems();
-            bool show2 = Main.scene != null && Main.scene.FindController("vasly");
-            GetControl<UISpeedButton>("Chipper").Show(show2, false);
-            bool show3 = Main.scene != null && MapPart.noneMap != Main.scene.GetCurrentMap();
-            GetControl<UISpeedButton>("Map").Show(show3, false);
-            bool show4 = UIInterfaceType.kiddy == Main.instance.SettingsGetInterface();
-            GetControl<UISpeedButton>("Hint").Show(show4, false);
+            bool showChipper = Main.scene != null && Main.scene.FindController("vasly");
+            GetControl<UISpeedButton>("Chipper").Show(showChipper, false);
+            bool showMap = Main.scene != null && MapPart.noneMap != Main.scene.GetCurrentMap();
+            GetControl<UISpeedButton>("Map").Show(showMap, false);
+            bool showHint = UIInterfaceType.kiddy == Main.instance.SettingsGetInterface();
+            GetControl<UISpeedButton>("Hint").Show(showHint, false);
         }
     }
 
@@ -153,10 +153,10 @@ public class Case : UIControl {
                 UpdateItems();
                 return true;
             case "Hint":
-                Info control = GetControl<Info>("../Info");
-                if (null != control) {
-                    control.SetText(Main.instance.HintsRead());
-                    control.Show(true, true);
+                Info info = GetControl<Info>("../Info");
+                if (null != info) {
+                    info.SetText(Main.instance.HintsRead());
+                    info.Show(true, true);
                 }
                 return true;
             case "HideConsole":
@@ -166,9 +166,9 @@ public class Case : UIControl {
             }
             // Taps not matched by a named button are tried against the item slots.
             for (int i = 0; i < numItems; i++) {
-                UISpeedButton control2 = GetControl<UISpeedButton>("Item"+(i+1));
-                if (reciever.name == control2.name) {
-                    Main.ui.SelectItem(control2.label, pointerPosition);
+                UISpeedButton control = GetControl<UISpeedButton>("Item"+(i+1));
+                if (reciever.name == control.name) {
+                    Main.ui.SelectItem(control.label, pointerPosition);
                     return true;
                 }
             }

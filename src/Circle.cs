@@ -43,36 +43,36 @@ public class Circle : UIControl {
     }
 
     public override void Attenuate(float attenuation) {
-        float num = 0f;
+        float angleStep = 0f;
         if (numCircles > 0) {
-            num = 360f / numCircles;
+            angleStep = 360f / numCircles;
         }
-        num = Utils.Min(num, maxAngle);
+        angleStep = Utils.Min(angleStep, maxAngle);
         for (int i = 0; i < numCircles; i++) {
             UIControl control = GetControl("item"+i, false);
             // Pseudo-random ordering per show, seeded by showCount, so icons pop in staggered and
             // the order changes each time the menu opens.
-            int num2 = Utils.ConstRandom(numCircles, i + showCount * numCircles);
-            num2 %= numCircles;
+            int rank = Utils.ConstRandom(numCircles, i + showCount * numCircles);
+            rank %= numCircles;
             // Each icon fades in during its own slice of the overall attenuation; e.g. with 4
             // icons, the icon ranked 2 starts when attenuation reaches 0.5.
-            float num3 = attenuation * numCircles - num2;
-            num3 = Utils.Saturate(num3);
-            num3 = Utils.Lerp(num3, attenuation, .625f);
-            num3 = Utils.ShakeTwice(num3, Utils.ConstRandomFloat(.4f, i + showCount * numCircles));
-            num3 = Utils.Delinearize(num3);
-            control.SetAttenuationAlpha(num3);
-            float num4 = num3 * num3;
-            control.transform.localScale = new Vector3(num4, num4, num4);
+            float alpha = attenuation * numCircles - rank;
+            alpha = Utils.Saturate(alpha);
+            alpha = Utils.Lerp(alpha, attenuation, .625f);
+            alpha = Utils.ShakeTwice(alpha, Utils.ConstRandomFloat(.4f, i + showCount * numCircles));
+            alpha = Utils.Delinearize(alpha);
+            control.SetAttenuationAlpha(alpha);
+            float scale = alpha * alpha;
+            control.transform.localScale = new Vector3(scale, scale, scale);
             // Icons are spaced clockwise by 360/n degrees but never more than maxAngle apart; e.g.
             // 3 icons give 45 degrees, not 120.
-            float num5 = startAngle + i * -num;
-            float num6 = endRadius * num3;
-            Vector3 vector = new Vector3(0f, num6, 0f);
-            vector = Quaternion.AngleAxis(num5, new Vector3(0f, 0f, 1f)) * vector;
+            float angle = startAngle + i * -angleStep;
+            float radius = endRadius * alpha;
+            Vector3 position = new Vector3(0f, radius, 0f);
+            position = Quaternion.AngleAxis(angle, new Vector3(0f, 0f, 1f)) * position;
             // Keep the existing depth so only the x/y layout changes.
-            vector.z = control.transform.localPosition.z;
-            control.transform.localPosition = vector;
+            position.z = control.transform.localPosition.z;
+            control.transform.localPosition = position;
         }
     }
 
@@ -158,14 +158,14 @@ public class Circle : UIControl {
         }
         // Screen margin for positioning is the menu's full radius with headroom, scaled by the
         // enlargement applied above.
-        float num = endRadius * 1.5f * (base.gameObject.transform.localScale.x);
-        SetPosition(pointerPosition, true, true, new Vector2(num * 2f, num * 2f));
+        float margin = endRadius * 1.5f * (base.gameObject.transform.localScale.x);
+        SetPosition(pointerPosition, true, true, new Vector2(margin * 2f, margin * 2f));
         numCircles = 0;
         SetNumChildren(list.Count);
         for (int i = 0; i < list.Count; i++) {
             // A left-out entry's control is filled again by the next one.
             UIControl control = GetControl("item"+numCircles, false);
-            UISpeedButton control2 = control.GetControl<UISpeedButton>("icon");
+            UISpeedButton icon = control.GetControl<UISpeedButton>("icon");
             if (circleSprites != null && circleSprites.Length > 0) {
                 control.gameObject.GetComponent<SpriteRenderer>().sprite = circleSprites[numCircles % circleSprites.Length];
             }
@@ -192,14 +192,14 @@ public class Circle : UIControl {
             }
             // Items with no matching sprite are left out of the count, and the menu is trimmed to
             // numCircles below.
-            bool flag = true;
+            bool assigned = true;
             if (cursor != null) {
-                control2.AssignSprites(cursor.sprites, null, 0, true);
+                icon.AssignSprites(cursor.sprites, null, 0, true);
             } else {
-                flag = control2.AssignSprites(Main.ui.Case().GetItemSprites(), list[i], 0, false);
+                assigned = icon.AssignSprites(Main.ui.Case().GetItemSprites(), list[i], 0, false);
             }
-            control2.label = list[i];
-            if (flag) {
+            icon.label = list[i];
+            if (assigned) {
                 numCircles++;
             }
         }

@@ -12,15 +12,15 @@ public class Console : UIControl {
         if (capsLock) {
             text = text.ToUpper();
         }
-        string text2 = GetControl<UITextButton>("TextConsole").text;
+        string buffer = GetControl<UITextButton>("TextConsole").text;
         switch (reciever.name) {
         case "Enter":
             text = "\n";
             break;
         case "Execute":
             // On a failed load the buffer is replaced with "Error" and nothing is appended.
-            if (!Main.scenario.Load(text2)) {
-                text2 = "Error";
+            if (!Main.scenario.Load(buffer)) {
+                buffer = "Error";
                 text = string.Empty;
             }
             else {
@@ -38,10 +38,10 @@ public class Console : UIControl {
             return true;
         case "BackSpace":
             // Backspace on an empty buffer does nothing.
-            if (text2.Length == 0) {
+            if (buffer.Length == 0) {
                 return true;
             }
-            text2 = text2.Remove(text2.Length - 1);
+            buffer = buffer.Remove(buffer.Length - 1);
             text = string.Empty;
             break;
         case "Close":
@@ -54,7 +54,7 @@ public class Console : UIControl {
         case "Console":
             return true;
         }
-        GetControl<UITextButton>("TextConsole").SetTextHard(text2 + text);
+        GetControl<UITextButton>("TextConsole").SetTextHard(buffer + text);
         return true;
     }
 }

@@ -98,23 +98,23 @@ public class Credits : UIControl {
 
     public override void UpdateText() {
         base.UpdateText();
-        bool flag = Main.Lang.RU == Main.instance.language;
-        int num = 1;
+        bool russian = Main.Lang.RU == Main.instance.language;
+        int screenNumber = 1;
         // Shows RUS or ENG subpanels on every screen to match the language setting.
         while (true) {
-            UIControl control = GetControl("screen" + num, false);
+            UIControl control = GetControl("screen" + screenNumber, false);
             if (null == control) {
                 break;
             }
-            UIControl control2 = GetControl("screen" + num + "/RUS", false);
-            UIControl control3 = GetControl("screen" + num + "/ENG", false);
-            if (null != control2) {
-                control2.Show(flag, false);
+            UIControl rus = GetControl("screen" + screenNumber + "/RUS", false);
+            UIControl eng = GetControl("screen" + screenNumber + "/ENG", false);
+            if (null != rus) {
+                rus.Show(russian, false);
             }
-            if (null != control3) {
-                control3.Show(!flag, false);
+            if (null != eng) {
+                eng.Show(!russian, false);
             }
-            num++;
+            screenNumber++;
         }
     }
 
