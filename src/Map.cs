@@ -9,7 +9,7 @@ public class Map : UIControl
 	
 	int numLocations = 0;
 	
-	string loacationToLoad;
+	string locationToLoad;
 	
 	void RemoveLocations()
 	{
@@ -45,17 +45,17 @@ public class Map : UIControl
 					
 					// Frame 0 is the empty sprite and frame 1 the location sprite, so "OFF" and
 					// "ON" switch between them.
-					UnityEngine.Sprite[] array = new UnityEngine.Sprite[2];
+					UnityEngine.Sprite[] frames = new UnityEngine.Sprite[2];
 					
-					array[0] = empty;
-					array[1] = sprite;
+					frames[0] = empty;
+					frames[1] = sprite;
 					
 					// Children are named item0, item1, ... in creation order, so numLocations must
 					// grow together with SetNumChildren.
 					SetNumChildren(numLocations + 1);
 					UISpeedButton control = GetControl<UISpeedButton>("item" + numLocations);
 					++numLocations;
-					control.AssignSprites(array, null, 1);
+					control.AssignSprites(frames, null, 1);
 					// Switches to the location sprite before the new PolygonCollider2D is added,
 					// so the collider takes its outline from that sprite rather than the empty
 					// one.
@@ -96,20 +96,20 @@ public class Map : UIControl
 			control.Show(false, false);
 		}
 		for (var i = 0; i < transform.childCount; ++i) {
-			var t = transform.GetChild(i).gameObject.GetComponent<UISpeedButton>();
-			if (null != t) 
+			var button = transform.GetChild(i).gameObject.GetComponent<UISpeedButton>();
+			if (null != button) 
 			{	
 				// Looked up as "CLOSE" here, while the hide above uses "Close".
-				if (GetControl("CLOSE") == t) continue;
+				if (GetControl("CLOSE") == button) continue;
 				if (highlightMaterial != null) {
-					t.GetComponent<UnityEngine.Renderer>().material = highlightMaterial;
+					button.GetComponent<UnityEngine.Renderer>().material = highlightMaterial;
 				}
 				if (Main.isMobile) {
 					// On mobile every location stays highlighted, since there is no hover to
 					// reveal it.
-					t.PlayAnimation("ON".GetHashCode());
-					t.enableSpeed = false;
-					t.speedColor = UnityEngine.Color.red;
+					button.PlayAnimation("ON".GetHashCode());
+					button.enableSpeed = false;
+					button.speedColor = UnityEngine.Color.red;
 				}
 			}
 		}
@@ -123,11 +123,11 @@ public class Map : UIControl
 				Show(false, false);
 				// Clearing after the load means a repeated fader event with no new tap loads
 				// nothing.
-				if (loacationToLoad != null) 
+				if (locationToLoad != null) 
 				{
-					Main.instance.LoadLocation(loacationToLoad);
+					Main.instance.LoadLocation(locationToLoad);
 				}
-				loacationToLoad = null;
+				locationToLoad = null;
 				return true;
 			}				
 		default:
@@ -140,7 +140,7 @@ public class Map : UIControl
 		if (Utils.CompareN(reciever.label, "Location")) {
 			// Stores the whole label, including the "Location" prefix, and passes it to
 			// LoadLocation.
-			loacationToLoad = reciever.label;
+			locationToLoad = reciever.label;
 			GetControl("../fader").GetComponent<UIFader>().Set("loading".GetHashCode(), "mapLoadScene", true);
 			return true;
 		}

@@ -12,49 +12,49 @@ public class Map2 : Map
 	/// Takes a string hash code; Show starts the blinking when the map next opens, and 0 means
 	/// none.
 	/// </summary>
-	public void setFliker(int name)
+	public void setFlicker(int name)
 	{
 		locName = name;
 	}
 	
 	public void flicker(int loc)
 	{
-		StartCoroutine(flicke(loc, 300));
+		StartCoroutine(flickerEnumerator(loc, 300));
 	}
 	
-	System.Collections.IEnumerator flicke(int loc, int waitTime)
+	System.Collections.IEnumerator flickerEnumerator(int loc, int waitTime)
 	{
 		int i = 0;
 		// 300 * 0.01 gives 3 blinks, each 0.5 seconds long.
 		while (i < (waitTime * 0.01f))
 		{
-			string nameL = string.Empty;
-			// Only these five hashes are matched; any other value leaves nameL empty for the
+			string controlName = string.Empty;
+			// Only these five hashes are matched; any other value leaves controlName empty for the
 			// lookup below.
 			if ("LOC27".GetHashCode() == loc)
 			{
-				nameL = "LOC27";
+				controlName = "LOC27";
 			}
 			if ("LOC31".GetHashCode() == loc)
 			{
-				nameL = "LOC31";
+				controlName = "LOC31";
 			}
 			if ("LOC33".GetHashCode() == loc)
 			{
-				nameL = "LOC33";
+				controlName = "LOC33";
 			}
 			if ("LOC35".GetHashCode() == loc)
 			{
-				nameL = "LOC35";
+				controlName = "LOC35";
 			}
 			if ("LOC38".GetHashCode() == loc)
 			{
-				nameL = "LOC38";
+				controlName = "LOC38";
 			}
 			yield return new UnityEngine.WaitForSeconds(0.25f);
-			GetControl<UISpeedButton>(nameL).SetOn();
+			GetControl<UISpeedButton>(controlName).SetOn();
 			yield return new UnityEngine.WaitForSeconds(0.25f);
-			GetControl<UISpeedButton>(nameL).SetOff();
+			GetControl<UISpeedButton>(controlName).SetOff();
 			i++;
 		}
 		

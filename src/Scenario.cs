@@ -477,7 +477,7 @@ public class Scenario : MonoBehaviour, ScenarioInterface
         case "flicker":
             Map2 map2 = ((UI)Main.ui).GetControl<Map2>("Map2");
             if (null != map2)
-                map2.setFliker(a[0].GetHashCode());
+                map2.setFlicker(a[0].GetHashCode());
             break;
         case "screenshot":
             Main.instance.StoreScreenshot();
