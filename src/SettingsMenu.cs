@@ -4,7 +4,7 @@
 /// </summary>
 public class SettingsMenu : UIControl
 {
-	private int numSysttemMon;
+	private int numSystemMonitor;
 	
 	public override void SceneObjectInitialize()
 	{
@@ -14,9 +14,9 @@ public class SettingsMenu : UIControl
 		{
 			// The monitor index saved at start; choosing a different index shows
 			// DisplayDescription.
-			numSysttemMon = UnityEngine.PlayerPrefs.GetInt("UnitySelectMonitor");
+			numSystemMonitor = UnityEngine.PlayerPrefs.GetInt("UnitySelectMonitor");
 			
-			GetControl<UITextButton>("NumDisplay").SetText((numSysttemMon + 1).ToString());
+			GetControl<UITextButton>("NumDisplay").SetText((numSystemMonitor + 1).ToString());
 		}
 		else 
 		{
@@ -144,8 +144,8 @@ public class SettingsMenu : UIControl
 			case "GameCenterBtn": {
 				UIControl control = GetControl("../SettingsMenu/GameCenterBtn");
 				
-				var o = control.GetComponent<UnityEngine.Animator>(); 
-				o.Play("Down");
+				var animator = control.GetComponent<UnityEngine.Animator>(); 
+				animator.Play("Down");
 				Main.instance.AchievementsUI();
 				return true;
 				}	
@@ -241,7 +241,7 @@ public class SettingsMenu : UIControl
 				
 				GetControl<UITextButton>("NumDisplay").SetText((unityMon + 1).ToString());
 				
-				if (unityMon == numSysttemMon) 
+				if (unityMon == numSystemMonitor) 
 				{
 					GetControl("../SettingsMenu/DisplayDescription").Show(false);
 				} 

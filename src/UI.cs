@@ -223,10 +223,10 @@ public class UI : UIControl, UIInterface
 	{
 		// An axis counts as pressed whenever it is nonzero. ListenToKey returns true only on the
 		// frame the state turns pressed. Releases update the stored state but return false.
-		bool b = 0f != Input.GetAxis(label);
-		if (value != b)
+		bool pressed = 0f != Input.GetAxis(label);
+		if (value != pressed)
 		{
-			return value = b;
+			return value = pressed;
 		}
 		return false;
 	}
@@ -238,13 +238,11 @@ public class UI : UIControl, UIInterface
 			return;
 		}
 		
-		bool b;
+		bool mouse0Down = Input.GetAxis("Mouse0") > 0;
 		
-		b = Input.GetAxis("Mouse0") > 0;
-		
-		if (mouse0IsDown != b)
+		if (mouse0IsDown != mouse0Down)
 		{
-			mouse0IsDown = b;
+			mouse0IsDown = mouse0Down;
 			if (mouse0IsDown)
 				PointerDownEventHandler(0);
 			else
@@ -1414,8 +1412,8 @@ public class UI : UIControl, UIInterface
 		if(null == Main.scene)
 			return;
 		Vector3 vec3 = Camera.main.ScreenToWorldPoint(GetCursorPosition());
-		Vector2 inhThrwMirIstWorldHere = new Vector2(vec3.x, vec3.y);
-		SceneObject scnObject = Main.scene.TraceScene(inhThrwMirIstWorldHere, extendedCollision);
+		Vector2 pointInWorld = new Vector2(vec3.x, vec3.y);
+		SceneObject scnObject = Main.scene.TraceScene(pointInWorld, extendedCollision);
 		
 		SetFocusedObject(null != scnObject ? scnObject.name : null, scnObject);
 	}
