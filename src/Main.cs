@@ -234,15 +234,15 @@ public class Main : MonoBehaviour
 
         string id = achievementGame.idAchievement;
 
-        // Progress is sent to the games service only when signed in. Otherwise Create shows the
-        // name and percentage in the Info pop-up, and only the local currentStep keeps it.
+        // Progress is sent to the games service only when signed in. Otherwise the name and
+        // percentage show in the Info pop-up, and only the local currentStep keeps it.
         if (authorization)
         {
              SendAndroid(ref achievementGame);
         }
         else
         {
-			Create(strings.GetString(achievementGame.name.GetHashCode()), proc);
+			ShowAchievementProgress(strings.GetString(achievementGame.name.GetHashCode()), proc);
         }
     }
 
@@ -276,7 +276,7 @@ public class Main : MonoBehaviour
         }
     }
 
-    void Create(string text, float proc)
+    void ShowAchievementProgress(string text, float proc)
     {
         Info info = ((UI)ui).GetControl<Info>("Info");
         info.SetText(text + ": " + proc + "%");
@@ -667,7 +667,7 @@ public class Main : MonoBehaviour
 
     public void SettingsSetMusicVolume(float value)
     {
-        settings.musicVolume = (1f - value); ;
+        settings.musicVolume = 1f - value;
         SettingsApplyVolume();
     }
 

@@ -1469,10 +1469,9 @@ public class UI : UIControl, UIInterface
 
 	public int FindFontSize(float constantSize)
 	{
-		float fix = 0f;
 		// Font size scales with screen height: constantSize × 0.002 × height. Example: 28 at 1080
 		// px gives 60.
-		fix = 0.002f * Screen.height;
+		float fix = 0.002f * Screen.height;
 		return (int)(constantSize * fix);
 	}
 	
