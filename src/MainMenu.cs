@@ -78,17 +78,17 @@ public class MainMenu : UIControl
 			background.transform.localPosition = oldLocalPosition;
 		}
 		if (null != moon) {
-			float distance = Main.instance.TimeSinceAppStart() * moonSpeed;
-			distance -= (int)distance;
+			float pulse = Main.instance.TimeSinceAppStart() * moonSpeed;
+			pulse -= (int)pulse;
 			// Fractional phase becomes a triangle wave 0..1..0 peaking at phase 0.5; one full
 			// pulse takes 1 / 0.075, about 13.3 seconds.
-			distance = 1.0f - UnityEngine.Mathf.Abs(0.5f - distance) * 2.0f;
-			distance = Utils.Delinearize(distance);
+			pulse = 1.0f - UnityEngine.Mathf.Abs(0.5f - pulse) * 2.0f;
+			pulse = Utils.Delinearize(pulse);
 			// Maps 0..1 to a scale of 0.875..1.125 around 1.0 with moonPower 0.25.
-			distance = 1.0f + (distance - 0.5f) * moonPower;
+			pulse = 1.0f + (pulse - 0.5f) * moonPower;
 			UnityEngine.Vector3 scale = moon.transform.localScale;
-			scale.x = distance;
-			scale.y = distance;
+			scale.x = pulse;
+			scale.y = pulse;
 			moon.transform.localScale = scale;
 		}
 	}
