@@ -158,7 +158,7 @@ public class Circle : UIControl {
         }
         // Screen margin for positioning is the menu's full radius with headroom, scaled by the
         // enlargement applied above.
-        float margin = endRadius * 1.5f * (base.gameObject.transform.localScale.x);
+        float margin = endRadius * 1.5f * gameObject.transform.localScale.x;
         SetPosition(pointerPosition, true, true, new Vector2(margin * 2f, margin * 2f));
         numCircles = 0;
         SetNumChildren(list.Count);
