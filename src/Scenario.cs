@@ -194,8 +194,7 @@ public class Scenario : MonoBehaviour, ScenarioInterface
             case "end":
                 if (top < 0)
                     return null;
-                Line open = result[blocks[top]];
-                open.jump = index;
+                result[blocks[top]].jump = index;
                 blocks.RemoveAt(top);
                 break;
             case "walk":

@@ -242,7 +242,7 @@ public class UIControl : AnimatedSceneObject
 				break;
 			if (null == item)
 			{
-				GameObject copy = (GameObject)Instantiate(pattern.gameObject);
+				GameObject copy = Instantiate(pattern.gameObject);
 				copy.name = "item" + i;
 				copy.transform.SetParent(transform);
 				copy.transform.localPosition = pattern.localPosition;

@@ -202,7 +202,7 @@ public static class Utils
 		GameObject prefab = Resources.Load(name) as GameObject;
 		if (prefab != null)
 		{
-			GameObject instance = (GameObject)UnityEngine.Object.Instantiate(prefab);
+			GameObject instance = UnityEngine.Object.Instantiate(prefab);
 			instance.name = prefab.name;
 			UnityEngine.Object.DontDestroyOnLoad(instance);
 			T component = instance.GetComponentInChildren<T>();

@@ -107,8 +107,8 @@ namespace UnityEngine {
 			if (!(c is MonoBehaviour))
 				return null;
 			if (!messages.TryGetValue(type, out found)) {
-				found = new MethodInfo[4];
-				for (int i = 0; i < 4; i++)
+				found = new MethodInfo[messageNames.Length];
+				for (int i = 0; i < messageNames.Length; i++)
 					for (Type t = type; t != typeof(MonoBehaviour) && found[i] == null; t = t.BaseType)
 						foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 							ParameterInfo[] ps = m.GetParameters();
